@@ -153,7 +153,7 @@ namespace KPnMeltavexBD.Tests
         }
 
         [Fact]
-        public void Dispose_CierraLaConexion()
+        public void DisposeCierraLaConexion()
         {
             Ingresar();
             servidor.Dispose();
