@@ -20,7 +20,7 @@ namespace KPnMeltavexWCF
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorKPnMeltavex), new Uri("net.tcp://localhost:" + puerto + "/"));
-            host.AddServiceEndpoint(typeof(IKPnMeltavexWCF), new NetTcpBinding(SecurityMode.None), "");
+            host.AddServiceEndpoint(typeof(IKPnMeltavexWCF), new NetTcpBinding(SecurityMode.Transport), "");
             host.Open();
             return host;
         }

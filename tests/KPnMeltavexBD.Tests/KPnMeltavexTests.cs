@@ -71,6 +71,9 @@ namespace KPnMeltavexBD.Tests
             string error;
             Assert.Equal(1, Ingresar("", out datos, out error));
             Assert.Equal("Usuario o clave vacíos", error);
+
+            Reiniciar();
+            Assert.Equal(1, Ingresar("secreta", out datos, out error));
         }
 
         [Fact]
