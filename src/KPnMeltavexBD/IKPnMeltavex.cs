@@ -6,7 +6,7 @@ namespace KPnMeltavexBD
     [ComVisible(true), Guid("1237AD45-1BF4-4C73-ABF8-3EC63410407F")]
     public interface IKPnMeltavex
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

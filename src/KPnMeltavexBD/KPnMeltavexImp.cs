@@ -246,11 +246,11 @@ namespace KPnMeltavexBD
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        String g_valueA, g_valueB;
+        String g_Servidor, g_Puerto;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -258,12 +258,12 @@ namespace KPnMeltavexBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
 
-            com = new ServiceWrapper<ServiceReference.IKPnMeltavexWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKPnMeltavexWCF>(pStServidor, pStPuerto).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError)
