@@ -386,7 +386,7 @@ namespace KPnMeltavexBD
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + ex.Message); ;
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -424,8 +424,7 @@ namespace KPnMeltavexBD
             {
                 object[] arrDataIn = (object[])pDataIN;
 
-                int retorno = com.GenerarRMT(arrDataIn);
-                return retorno;
+                return com.GenerarRMT(arrDataIn);
             }
             catch (FaultException ex)
             {
